@@ -3,7 +3,6 @@
  * libwinspool.drv.so for Mono. It makes the named CUPS destination the default, as
  * "lpoptions -d" does, and returns true only where that printer exists.
  */
-#include <string.h>
 #include <cups/cups.h>
 
 int SetDefaultPrinter(const char *name)
