@@ -66,8 +66,8 @@ namespace PdfPrinter
         private static string SetSettings(ref PdfPrint printLibrary, string[] args)
         {
             string filename = string.Empty;
-            // Defaults to one copy, but int.TryParse writes 0 on failure, so "Copies=abc" yields
-            // 0.
+            // Defaults to one copy, and a Copies= value that is not a number, such as "Copies=abc",
+            // also yields 1.
             int copies = 1;
             string size = string.Empty;
             string source = string.Empty;
@@ -88,7 +88,7 @@ namespace PdfPrinter
                 else if (args[i].Contains("PrinterName=") && !string.IsNullOrEmpty(args[i].Replace("PrinterName=", "")))
                     printer = args[i].Replace("PrinterName=", "");
                 else if (args[i].Contains("Copies="))
-                    int.TryParse(args[i].Replace("Copies=", ""), out copies);
+                    copies = int.TryParse(args[i].Replace("Copies=", ""), out int parsed) ? parsed : 1;
                 else if (args[i].Contains("PaperSize="))
                     size = args[i].Replace("PaperSize=", "");
                 else if (args[i].Contains("PaperSource="))

@@ -102,7 +102,7 @@ public class ProgramTests
         string filename;
         PdfPrint print = Settings(out filename, "Copies=abc", "Landscape=True", "PaperSize=Letters", "PaperSource=cassette");
 
-        Assert.Equal(0, print.Copies);
+        Assert.Equal(1, print.Copies);
         Assert.False(print.IsLandscape);
         Assert.Null(print.PaperSize);
         Assert.Null(print.PaperSource);
