@@ -45,7 +45,7 @@ namespace PdfPrinter
                     return;
                 }
 
-                PdfPrint pdfPrint = GetLincesedPdfPrint();
+                PdfPrint pdfPrint = GetLicensedPdfPrint();
 
                 // The returned path is empty when no non-empty FileName= argument was given, and
                 // an empty path then fails the existence check below.
@@ -149,7 +149,7 @@ namespace PdfPrinter
         /// Creates the PdfPrint instance from a licensee name and key, and Main uses it both for
         /// the settings and for the print.
         /// </summary>
-        private static PdfPrint GetLincesedPdfPrint()
+        private static PdfPrint GetLicensedPdfPrint()
         {
             return new PdfPrint("Example Licensee Ltd", "YOUR_LICENSE_KEY");
         }

@@ -31,7 +31,7 @@ public class ProgramTests
 
     static PdfPrint Settings(out string filename, params string[] args)
     {
-        var call = new object[] { Call("GetLincesedPdfPrint"), args };
+        var call = new object[] { Call("GetLicensedPdfPrint"), args };
         filename = (string)Call("SetSettings", call);
         return (PdfPrint)call[0];
     }
