@@ -103,12 +103,12 @@ namespace PdfPrinter
 
             printLibrary.Copies = (short)copies;
 
-            System.Drawing.Printing.PrinterSettings ps1 = new System.Drawing.Printing.PrinterSettings();
+            System.Drawing.Printing.PrinterSettings printerSettings = new System.Drawing.Printing.PrinterSettings();
             printLibrary.Scale = PdfPrintingNet.PdfPrint.ScaleTypes.Fit;
 
-            if (!string.IsNullOrEmpty(source) && ps1.PaperSources.Count > 0)
+            if (!string.IsNullOrEmpty(source) && printerSettings.PaperSources.Count > 0)
             {
-                foreach (System.Drawing.Printing.PaperSource ps in ps1.PaperSources)
+                foreach (System.Drawing.Printing.PaperSource ps in printerSettings.PaperSources)
                 {
                     // Trays are matched by exact, case-sensitive SourceName, and with no match the
                     // library's own tray setting is left unchanged.
@@ -120,9 +120,9 @@ namespace PdfPrinter
                 }
             }
 
-            if (!string.IsNullOrEmpty(size) && ps1.PaperSizes.Count > 0)
+            if (!string.IsNullOrEmpty(size) && printerSettings.PaperSizes.Count > 0)
             {
-                foreach (System.Drawing.Printing.PaperSize ps in ps1.PaperSizes)
+                foreach (System.Drawing.Printing.PaperSize ps in printerSettings.PaperSizes)
                 {
                     // Sizes are matched by the PaperKind enum name, such as "A4", not by the
                     // display PaperName.
