@@ -112,7 +112,7 @@ namespace PdfPrinter
                 {
                     // Trays are matched by exact, case-sensitive SourceName, and with no match the
                     // library's own tray setting is left unchanged.
-                    if (ps.SourceName.ToString().Equals(source))
+                    if (ps.SourceName.Equals(source))
                     {
                         printLibrary.PaperSource = ps;
                         break;
